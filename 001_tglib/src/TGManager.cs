@@ -212,7 +212,7 @@ namespace tglib
 
         public float[] getSensorData()
         {
-            return null;
+            return dataBridge.getLastSensorData();
         }
 
         private class AutoDetectConsumer : ConnectionConsumer

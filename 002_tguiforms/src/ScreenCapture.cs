@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -50,7 +51,7 @@ namespace tgui
                 {
                     Cursor cursor = Cursors.Default;
                     Point position = Cursor.Position;
-                    cursor.Draw(graphics, new Rectangle(position.X - region.X - cursor.HotSpot.X, position.Y - region.Y - cursor.HotSpot.Y, cursor.Size.Width, cursor.Size.Height));
+                    cursor.Draw(graphics, new Rectangle(new Point(position.X - region.X - cursor.HotSpot.X, position.Y - region.Y - cursor.HotSpot.Y), SystemInformation.CursorSize));
                 }
             }
 
@@ -79,8 +80,12 @@ namespace tgui
                     region = Screen.FromPoint(Cursor.Position).Bounds;
                     break;
                 case UIConsts.CAPTURE_CURSOR_AREA:
+                    // the target size centred on the cursor, kept on the cursor's screen
                     int[] target = tgManager.getMaxTargetSize();
-                    region = new Rectangle(Cursor.Position.X - target[0] / 2, Cursor.Position.Y - target[1] / 2, target[0], target[1]);
+                    Rectangle bounds = Screen.FromPoint(Cursor.Position).Bounds;
+                    region = new Rectangle(Math.Max(bounds.X, Math.Min(Cursor.Position.X - target[0] / 2, bounds.Right - target[0])),
+                        Math.Max(bounds.Y, Math.Min(Cursor.Position.Y - target[1] / 2, bounds.Bottom - target[1])), target[0], target[1]);
+                    region.Intersect(bounds);
                     break;
                 default:
                     region = Screen.PrimaryScreen.Bounds;

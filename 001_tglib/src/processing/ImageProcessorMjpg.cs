@@ -295,7 +295,7 @@ namespace tglib.processing
                             timesSum += watch.ElapsedMilliseconds;
                             if (timesCount++ > 100)
                             {
-                                dataBridge.notifySpeed((int)(1000 / (timesSum / timesCount)), -1);
+                                dataBridge.notifySpeed((int)(1000 / (timesSum / timesCount + 1)), -1);
                                 timesSum = 0;
                                 timesCount = 1;
                             }

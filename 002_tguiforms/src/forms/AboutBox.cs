@@ -11,7 +11,7 @@ namespace tgui.forms
         public AboutBox()
         {
             Label label = new Label();
-            label.Text = Application.ProductName + " " + Application.ProductVersion;
+            label.Text = typeof(AboutBox).Assembly.GetName().Name + " " + typeof(AboutBox).Assembly.GetName().Version;
             label.TextAlign = ContentAlignment.MiddleCenter;
             label.Dock = DockStyle.Fill;
             this.Controls.Add(label);
