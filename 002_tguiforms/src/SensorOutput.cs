@@ -31,7 +31,8 @@ namespace tgui
         private bool tirFix;
         private int[] lastMouse = null;
         private int dataId = 0;
-        private MemoryMappedViewAccessor ftMemory = null;
+        private MemoryMappedFile ftFile = null;
+        private MemoryMappedViewAccessor ftMemory;
         private Mutex ftMutex;
         private UdpClient udpClient = null;
 
@@ -90,9 +91,11 @@ namespace tgui
 
         private void writeFreeTrack(float[] output)
         {
-            if (ftMemory == null)
+            if (ftFile == null)
             {
-                ftMemory = MemoryMappedFile.CreateOrOpen("FT_SharedMem", FT_SIZE).CreateViewAccessor();
+                // kept open while the program runs, for the games that read it
+                ftFile = MemoryMappedFile.CreateOrOpen("FT_SharedMem", FT_SIZE);
+                ftMemory = ftFile.CreateViewAccessor();
                 ftMutex = new Mutex(false, "FT_Mutex");
             }
             int flip = tirFix ? -1 : 1;

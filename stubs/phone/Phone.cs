@@ -27,7 +27,7 @@ namespace phone
         public bool announce = true;
 
         // what the phone got
-        public String answer;
+        public String answer, reference;
         public List<int> commands = new List<int>();
         public List<String> saved = new List<String>();
         public bool sensorConnected;
@@ -87,7 +87,7 @@ namespace phone
                 }
                 Socket video = videoListener.AcceptSocket();
                 handshake(video);
-                String reference = Guid.NewGuid().ToString("N");
+                reference = Guid.NewGuid().ToString("N");
                 video.Send(Encoding.UTF8.GetBytes(new JObject { { "width", width }, { "height", height }, { "ref", reference } }.ToString()));
                 JObject json = readJson(video);
                 answer = json.ToString();
