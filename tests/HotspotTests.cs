@@ -32,7 +32,7 @@ namespace tests
 
                 Environment.SetEnvironmentVariable("PATH", "/nonexistent");
                 hotspot.Checked = true;
-                Assert.StartsWith("Hotspot failed: ", App.find<Label>(form, "notificationHighLabel").Text);
+                Assert.Equal("Hotspot failed: netsh could not be started", App.find<Label>(form, "notificationHighLabel").Text);
             }
             finally
             {

@@ -154,9 +154,10 @@ namespace tgui
                 mainForm.message(UIConsts.MSG_LEVEL.INFO_LOW, output.Trim());
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                mainForm.message(UIConsts.MSG_LEVEL.INFO_HIGH, Localisation.getInstance().getMsg("errHotspot") + e.Message);
+                // not e.Message: it can hold the command line, with the key
+                mainForm.message(UIConsts.MSG_LEVEL.INFO_HIGH, Localisation.getInstance().getMsg("errHotspot") + Localisation.getInstance().getMsg("errNoNetsh"));
                 return false;
             }
         }
