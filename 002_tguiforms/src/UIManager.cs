@@ -17,8 +17,8 @@ namespace tgui
     {
         internal static TGManager tgManager;
         internal static ScreenCapture screenCapture;
-        internal static SensorOutput sensorOutput;
-        internal static MainForm mainForm;
+        private static SensorOutput sensorOutput;
+        private static MainForm mainForm;
         private static ActionProcessor actionProcessor;
         // the service is started or connected
         private static bool running = false;
