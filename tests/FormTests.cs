@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using tgui.actions;
 using tgui.data;
@@ -142,7 +143,12 @@ namespace tests
 
             App.click(form, "consoleImage");
             DebugForm console = App.field<DebugForm>(form, "debugConsole");
-            form.message(UIConsts.MSG_LEVEL.DEBUG, "first");
+            // from the library's thread to the shown window, while the window's thread waits for it
+            form.Show();
+            Thread library = new Thread(() => form.message(UIConsts.MSG_LEVEL.DEBUG, "first")) { IsBackground = true };
+            library.Start();
+            Assert.True(library.Join(5000));
+            Application.DoEvents();
             Assert.Contains("first", console.console.Text);
             App.click(form, "consoleImage");
             Assert.True(console.IsDisposed);

@@ -9,7 +9,10 @@ using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using phone;
+using tglib;
 using tglib.data;
+using tglib.network;
+using tglib.processing;
 using tgui;
 using tgui.forms;
 using Xunit;
@@ -87,16 +90,129 @@ namespace tests
             App.click(form, "bigSwitchButton");
             using (Socket socket = listener.AcceptSocket())
             {
-                byte[] version = new byte[1];
-                socket.Receive(version);
-                socket.Send(version);
-                socket.Receive(version);
-                socket.Send(new byte[20]);
+                handshake(socket, false);
                 App.waitFor(() => App.find<TextBox>(form, "videoPortTextBox").Enabled);
             }
             listener.Stop();
 
             Assert.Equal("Handshake error", App.find<Label>(form, "notificationHighLabel").Text);
+        }
+
+        [Fact]
+        public void aConnectionClosesItselfOnAFailedHandshakeAndReadsNoByteOnceThePeerHasClosed()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Consumer consumer = new Consumer();
+            TCPConnectionManager connection = new TCPConnectionManager();
+            connection.setup(new TGManager().dataBridge, consumer, IPAddress.Loopback.ToString(), ((IPEndPoint)listener.LocalEndpoint).Port, "test");
+            connection.begin();
+            using (Socket peer = listener.AcceptSocket())
+            {
+                peer.ReceiveTimeout = 5000;
+                handshake(peer, false);
+                Assert.Equal(0, peer.Receive(new byte[1]));
+            }
+
+            connection.begin();
+            using (Socket peer = listener.AcceptSocket())
+            {
+                handshake(peer, true);
+                App.waitFor(() => consumer.connection != null);
+                peer.Send(new byte[] { 7 });
+            }
+            Assert.Equal(7, connection.read());
+            Assert.Equal(0, connection.read());
+            connection.end();
+            listener.Stop();
+        }
+
+        [Fact]
+        public void aSensorConnectionThatDropsWithoutItsStopByteEndsTheSession()
+        {
+            MainForm form = App.start();
+            App.find<CheckBox>(form, "forcedIPCheckBox").Checked = true;
+            App.find<TextBox>(form, "forcedIPTextBox").Text = IPAddress.Loopback.ToString();
+            App.newPorts(form);
+            TcpListener video = new TcpListener(IPAddress.Loopback, int.Parse(App.find<TextBox>(form, "videoPortTextBox").Text));
+            TcpListener sensor = new TcpListener(IPAddress.Loopback, int.Parse(App.find<TextBox>(form, "sensorPortTextBox").Text));
+            video.Start();
+            sensor.Start();
+
+            App.click(form, "bigSwitchButton");
+            using (Socket config = video.AcceptSocket())
+            {
+                handshake(config, true);
+                config.Send(Encoding.UTF8.GetBytes(new JObject { { "width", 64 }, { "height", 64 }, { "ref", "r" } }.ToString()));
+                using (Socket packets = sensor.AcceptSocket())
+                {
+                    handshake(packets, true);
+                    byte[] packet = new byte[31];
+                    packet[0] = 33;
+                    packets.Send(packet);
+                }
+                App.waitFor(() => App.find<TextBox>(form, "videoPortTextBox").Enabled);
+            }
+            video.Stop();
+            sensor.Stop();
+
+            Assert.Equal("Client stopped requesting data", App.find<Label>(form, "notificationHighLabel").Text);
+        }
+
+        [Fact]
+        public void aStopDuringTheConfigurationLeavesNothingRunning()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int requests = 0, status = -1;
+            TGManager manager = new TGManager();
+            // the codecs load with the first video processor, too slowly for the window of the stop
+            new ImageProcessorMjpg(manager.dataBridge, manager.settings);
+            manager.setStaticParams(SharedConsts.VIDEO_FRAMES, ((IPEndPoint)listener.LocalEndpoint).Port, SharedConsts.SENSOR_NONE, 0, 60, false,
+                SharedConsts.FAKE3D_DISABLED, IPAddress.Loopback.ToString());
+            manager.setInfoCallbacks(false, value => status = value, null, null);
+            manager.setDataCallbacks(null, () => { requests++; return null; });
+            manager.start();
+            using (Socket phone = listener.AcceptSocket())
+            {
+                handshake(phone, true);
+                Thread.Sleep(100);
+                manager.stop();
+                phone.Send(Encoding.UTF8.GetBytes(new JObject { { "width", 64 }, { "height", 64 }, { "ref", "r" } }.ToString()));
+                App.waitFor(() => status == DataBridge.STATUS_STOPPED);
+            }
+            listener.Stop();
+
+            int before = requests;
+            Thread.Sleep(300);
+            Assert.Equal(before, requests);
+        }
+
+        // the phone's side of the handshake: the version back, then the challenge's answer or a wrong one
+        private static void handshake(Socket socket, bool right)
+        {
+            byte[] version = new byte[1];
+            socket.Receive(version);
+            socket.Send(version);
+            socket.Receive(version);
+            using (SHA1 sha = SHA1.Create())
+            {
+                socket.Send(right ? sha.ComputeHash(Encoding.UTF8.GetBytes("null" + version[0])) : new byte[20]);
+            }
+        }
+
+        private class Consumer : ConnectionConsumer
+        {
+            internal volatile ConnectionManager connection;
+
+            public void connected(ConnectionManager connection)
+            {
+                this.connection = connection;
+            }
+
+            public void notConnected(String reason)
+            {
+            }
         }
 
         [Fact]

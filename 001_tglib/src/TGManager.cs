@@ -162,6 +162,10 @@ namespace tglib
 
         private void stopThread()
         {
+            // a configuration in progress ends first, so this ends what it made
+            lock (this)
+            {
+            }
             if (imageProcessor != null)
             {
                 imageProcessor.end();
@@ -278,30 +282,38 @@ namespace tglib
                     json.Add("sensorport", mng.settings.sensorPort);
                     connection.write(Encoding.UTF8.GetBytes(json.ToString()));
                     mng.dataBridge.notifyInfoMsg(0, 0, "Streaming video " + mng.settings.videoStream + " and sensor " + mng.settings.sensorStream);
-                    if (!(mng.settings.videoStream.Equals("none") || mng.settings.videoStream.Equals("limelight")))
+                    // stop waits for this, or this makes nothing once stop has begun
+                    lock (mng)
                     {
-                        //VideoJpeg configured video output
-                        mng.imageProcessor = new ImageProcessorMjpg(mng.dataBridge,mng.settings);
-                        mng.imageProcessor.connected(connection);
+                        if (!mng.active)
+                        {
+                            return;
+                        }
+                        if (!(mng.settings.videoStream.Equals("none") || mng.settings.videoStream.Equals("limelight")))
+                        {
+                            //VideoJpeg configured video output
+                            mng.imageProcessor = new ImageProcessorMjpg(mng.dataBridge,mng.settings);
+                            mng.imageProcessor.connected(connection);
+                        }
+                        else
+                        {
+                            mng.dataBridge.notifyInfoMsg(0, 0, "Video streaming disabled");
+                        }
+                        if (!mng.settings.sensorStream.Equals("none"))
+                        {
+                            //Tcp sensor streaming
+                            mng.sensorConnection = new TCPConnectionManager();
+                            mng.sensorProcessor = new SensorProcessor(mng.dataBridge);
+                            mng.sensorProcessor.setSensorParams(mng.settings.sensorScale, mng.settings.sensorOrder);
+                            mng.sensorConnection.setup(mng.dataBridge, mng.sensorProcessor, mng.settings.ipAddress, mng.settings.sensorPort, "sensor");
+                            mng.sensorConnection.begin();
+                        }
+                        else
+                        {
+                            mng.dataBridge.notifyInfoMsg(0, 0, "Sensor streaming disabled");
+                        }
+                        mng.dataBridge.notifyStatus(2);
                     }
-                    else
-                    {
-                        mng.dataBridge.notifyInfoMsg(0, 0, "Video streaming disabled");
-                    }
-                    if (!mng.settings.sensorStream.Equals("none"))
-                    {
-                        //Tcp sensor streaming
-                        mng.sensorConnection = new TCPConnectionManager();
-                        mng.sensorProcessor = new SensorProcessor(mng.dataBridge);
-                        mng.sensorProcessor.setSensorParams(mng.settings.sensorScale, mng.settings.sensorOrder);
-                        mng.sensorConnection.setup(mng.dataBridge, mng.sensorProcessor, mng.settings.ipAddress, mng.settings.sensorPort, "sensor");
-                        mng.sensorConnection.begin();
-                    }
-                    else
-                    {
-                        mng.dataBridge.notifyInfoMsg(0, 0, "Sensor streaming disabled");
-                    }
-                    mng.dataBridge.notifyStatus(2);
                 }
                 catch (Exception e)
                 {

@@ -242,8 +242,14 @@ namespace tgui.forms
             if (!configPath.Equals("") && File.Exists(configPath))
             {
                 StreamReader stream = new StreamReader(configPath);
-                this.deserialiseJson(stream.ReadToEnd());
-                stream.Close();
+                try
+                {
+                    this.deserialiseJson(stream.ReadToEnd());
+                }
+                finally
+                {
+                    stream.Close();
+                }
                 // Remembering the path also enables the Save menu item.
                 updateLastFilePath(configPath);
                 this.message(UIConsts.MSG_LEVEL.INFO_LOW, Localisation.getInstance().getMsg("msgLoaded") + configPath);
@@ -381,8 +387,14 @@ namespace tgui.forms
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
                 StreamReader stream = new StreamReader(openFileDialog.FileName);
-                this.deserialiseJson(stream.ReadToEnd());
-                stream.Close();
+                try
+                {
+                    this.deserialiseJson(stream.ReadToEnd());
+                }
+                finally
+                {
+                    stream.Close();
+                }
 
                 updateLastFilePath(openFileDialog.FileName);
                 this.message(UIConsts.MSG_LEVEL.INFO_LOW, Localisation.getInstance().getMsg("msgLoaded") + openFileDialog.FileName);
@@ -672,14 +684,15 @@ namespace tgui.forms
                 // while the debug console is open. Otherwise they are dropped.
                 default:
                     // console may not be opened
-                    if (debugConsole != null)
+                    DebugForm console = this.debugConsole;
+                    if (console != null)
                     {
                         // Locks on the same console instance that consoleImage_Click locks before
-                        // disposing it. The inner check repeats the null test and adds IsDisposed
-                        // for the case where the console was closed while this call waited.
-                        lock (debugConsole)
+                        // disposing it. The inner check adds IsDisposed for the case where the
+                        // console was closed while this call waited.
+                        lock (console)
                         {
-                            if (debugConsole != null && !debugConsole.IsDisposed)
+                            if (!console.IsDisposed)
                             {
                                 if (this.debugWriter == null)
                                 {
@@ -690,9 +703,13 @@ namespace tgui.forms
                                 }
                                 debugWriter.WriteLine(DateTime.Now + ":" + msg);
 
-                                this.statsLabel.UIThread(delegate
+                                // queued, not waited for: the window's thread may be waiting for this lock
+                                this.statsLabel.BeginInvoke((MethodInvoker)delegate
                                 {
-                                    debugConsole.console.AppendText(msg + "\r\n");
+                                    if (!console.IsDisposed)
+                                    {
+                                        console.console.AppendText(msg + "\r\n");
+                                    }
                                 });
                             }
                         }
@@ -753,7 +770,7 @@ namespace tgui.forms
             // do not update the values for every single movement of controls
             if (this.paramsChangeCallback != null)
             {
-                // Only one delayed-update thread exists at a time. Later changes just extend its
+                // Only one delayed-update thread waits at a time. Later changes just extend its
                 // wait through delayCount.
                 if (delayedSensorParamsUpdateThread == null)
                 {
@@ -810,14 +827,14 @@ namespace tgui.forms
                 this.delayCount = false;
                 Thread.Sleep(500);
             }
+            // Cleared before the controls are read, so a change from here on starts a new worker
+            // thread instead of being left to this one.
+            this.delayedSensorParamsUpdateThread = null;
             this.UIThread(delegate
             {
                 UISettings uiSettings = this.getSettings();
                 paramsChangeCallback(uiSettings.sensorScale, uiSettings.sensorOrder);
             });
-            // Cleared only after the update has been handed off, so the next change starts a new
-            // worker thread instead of reusing this one.
-            this.delayedSensorParamsUpdateThread = null;
         }
 
         // the trigger to change/set any action comz from here

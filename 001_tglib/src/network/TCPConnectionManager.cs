@@ -74,6 +74,7 @@ namespace tglib.network
             }
             catch
             {
+                throw;
             }
         }
 
@@ -85,6 +86,7 @@ namespace tglib.network
             }
             catch
             {
+                throw;
             }
         }
 
@@ -98,8 +100,10 @@ namespace tglib.network
             int ret = 0;
             try
             {
-                socket.Receive(miniBuffer);
-                ret = miniBuffer[0];
+                if (socket.Receive(miniBuffer) > 0)
+                {
+                    ret = miniBuffer[0];
+                }
             }
             catch
             {
@@ -153,10 +157,10 @@ namespace tglib.network
 
         public override void end()
         {
-            // interrupt thread if it's alive
+            // interrupt thread if it's alive, unless it is the one ending the connection
             try
             {
-                if (worker != null && worker.IsAlive)
+                if (worker != null && worker.IsAlive && worker != Thread.CurrentThread)
                 {
                     Thread.Sleep(100);
                     worker.Abort();

@@ -206,8 +206,16 @@ namespace tglib.processing
 
             // Change the image size to match the target resolution
             // Only resize if the source has considerably higher resolution
-            if (newWidth * newHeight > (newHeight * settings.targetHeight) * 1.3)
+            if (newWidth * newHeight > (targetWidthRuntime * settings.targetHeight) * 1.3)
             {
+                if (scaled != null)
+                {
+                    scaled.Dispose();
+                }
+                if (scaledGraphics != null)
+                {
+                    scaledGraphics.Dispose();
+                }
                 scaled = new Bitmap(targetWidthRuntime, settings.targetHeight);
                 scaledGraphics = Graphics.FromImage(scaled);
                 scaledGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;

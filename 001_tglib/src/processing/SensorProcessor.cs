@@ -93,9 +93,9 @@ namespace tglib.processing
                     watch.Reset();
                     watch.Start();
 
-                    connection.read(sensorbuffer);
+                    int count = connection.read(sensorbuffer);
 
-                    if (sensorbuffer[0] == 42)
+                    if (sensorbuffer[0] == 42 || count < sensorbuffer.Length)
                     {
                         dataBridge.notifyInfoMsg(3, 0, "Client stopped requesting data");
                         break;
