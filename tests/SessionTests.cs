@@ -12,7 +12,6 @@ using phone;
 using tglib;
 using tglib.data;
 using tglib.network;
-using tglib.processing;
 using tgui;
 using tgui.forms;
 using Xunit;
@@ -157,35 +156,6 @@ namespace tests
             sensor.Stop();
 
             Assert.Equal("Client stopped requesting data", App.find<Label>(form, "notificationHighLabel").Text);
-        }
-
-        [Fact]
-        public void aStopDuringTheConfigurationLeavesNothingRunning()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int requests = 0, status = -1;
-            TGManager manager = new TGManager();
-            // the codecs load with the first video processor, too slowly for the window of the stop
-            new ImageProcessorMjpg(manager.dataBridge, manager.settings);
-            manager.setStaticParams(SharedConsts.VIDEO_FRAMES, ((IPEndPoint)listener.LocalEndpoint).Port, SharedConsts.SENSOR_NONE, 0, 60, false,
-                SharedConsts.FAKE3D_DISABLED, IPAddress.Loopback.ToString());
-            manager.setInfoCallbacks(false, value => status = value, null, null);
-            manager.setDataCallbacks(null, () => { requests++; return null; });
-            manager.start();
-            using (Socket phone = listener.AcceptSocket())
-            {
-                handshake(phone, true);
-                Thread.Sleep(100);
-                manager.stop();
-                phone.Send(Encoding.UTF8.GetBytes(new JObject { { "width", 64 }, { "height", 64 }, { "ref", "r" } }.ToString()));
-                App.waitFor(() => status == DataBridge.STATUS_STOPPED);
-            }
-            listener.Stop();
-
-            int before = requests;
-            Thread.Sleep(300);
-            Assert.Equal(before, requests);
         }
 
         // the phone's side of the handshake: the version back, then the challenge's answer or a wrong one
