@@ -118,13 +118,13 @@ namespace tglib
         {
             if (this.settings == null)
             {
-                dataBridge.notifyInfoMsg(2, 2, "Undefined settings");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_ERROR, DataBridge.CODE_INVALID_ARGUMENT, "Undefined settings");
                 return false;
             }
             String settingsFault = this.settings.validate();
             if (settingsFault != null)
             {
-                dataBridge.notifyInfoMsg(2, 2, settingsFault);
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_ERROR, DataBridge.CODE_INVALID_ARGUMENT, settingsFault);
                 return false;
             }
             if (this.forcedIP != null)//Only for debugging
@@ -141,7 +141,7 @@ namespace tglib
                 autoDetectManager.begin();
             }
             active = true;
-            dataBridge.notifyStatus(1);
+            dataBridge.notifyStatus(DataBridge.STATUS_STARTED);
             return true;
         }
 
@@ -195,7 +195,7 @@ namespace tglib
                 sensorConnection = null;
             }
 
-            dataBridge.notifyStatus(0);
+            dataBridge.notifyStatus(DataBridge.STATUS_STOPPED);
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace tglib
             {
                 try
                 {
-                    mng.dataBridge.notifyInfoMsg(1, 0, "Connected " + connection.name);
+                    mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_SUCCESS, "Connected " + connection.name);
                     mng.settings.ipAddress = ((AutoDetectConnectionManager)connection).receivedIP().ToString();
                     mng.mainConnection = new TCPConnectionManager();
                     mng.mainConnection.setup(mng.dataBridge, new ConfigConsumer(mng), mng.settings.ipAddress, mng.settings.videoPort, "config");
@@ -239,7 +239,7 @@ namespace tglib
                 }
                 catch (Exception e)
                 {
-                    mng.dataBridge.notifyInfoMsg(3, 3, "Failed to proceed after client was detected " + e);
+                    mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_NOT_CONNECTED, "Failed to proceed after client was detected " + e);
                 }
             }
 
@@ -267,9 +267,9 @@ namespace tglib
                         mng.autoDetectManager = null;
                     }
 
-                    mng.dataBridge.notifyInfoMsg(1, 0, "Connected " + connection.name);
+                    mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_SUCCESS, "Connected " + connection.name);
                     JObject prefs = JObject.Parse(Encoding.UTF8.GetString(connection.readBytes()));
-                    mng.dataBridge.notifyInfoMsg(0, 0, "Received config, target resolution " + prefs.GetValue("width") + "x" + prefs.GetValue("height"));
+                    mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Received config, target resolution " + prefs.GetValue("width") + "x" + prefs.GetValue("height"));
                     mng.settings.targetWidth = prefs.GetValue("width").Value<int>();
                     mng.settings.targetHeight = prefs.GetValue("height").Value<int>();
 
@@ -281,7 +281,7 @@ namespace tglib
                     json.Add("sensorstream", mng.settings.sensorStream);
                     json.Add("sensorport", mng.settings.sensorPort);
                     connection.write(Encoding.UTF8.GetBytes(json.ToString()));
-                    mng.dataBridge.notifyInfoMsg(0, 0, "Streaming video " + mng.settings.videoStream + " and sensor " + mng.settings.sensorStream);
+                    mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Streaming video " + mng.settings.videoStream + " and sensor " + mng.settings.sensorStream);
                     // stop waits for this, or this makes nothing once stop has begun
                     lock (mng)
                     {
@@ -289,7 +289,7 @@ namespace tglib
                         {
                             return;
                         }
-                        if (!(mng.settings.videoStream.Equals("none") || mng.settings.videoStream.Equals("limelight")))
+                        if (!(mng.settings.videoStream.Equals(SharedConsts.VIDEO_NONE) || mng.settings.videoStream.Equals(SharedConsts.VIDEO_LIMELIGHT)))
                         {
                             //VideoJpeg configured video output
                             mng.imageProcessor = new ImageProcessorMjpg(mng.dataBridge,mng.settings);
@@ -297,9 +297,9 @@ namespace tglib
                         }
                         else
                         {
-                            mng.dataBridge.notifyInfoMsg(0, 0, "Video streaming disabled");
+                            mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Video streaming disabled");
                         }
-                        if (!mng.settings.sensorStream.Equals("none"))
+                        if (!mng.settings.sensorStream.Equals(SharedConsts.SENSOR_NONE))
                         {
                             //Tcp sensor streaming
                             mng.sensorConnection = new TCPConnectionManager();
@@ -310,14 +310,14 @@ namespace tglib
                         }
                         else
                         {
-                            mng.dataBridge.notifyInfoMsg(0, 0, "Sensor streaming disabled");
+                            mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Sensor streaming disabled");
                         }
-                        mng.dataBridge.notifyStatus(2);
+                        mng.dataBridge.notifyStatus(DataBridge.STATUS_CONNECTED);
                     }
                 }
                 catch (Exception e)
                 {
-                    mng.dataBridge.notifyInfoMsg(3, 3, "Failed configuration process " + e);
+                    mng.dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_NOT_CONNECTED, "Failed configuration process " + e);
                 }
             }
 

@@ -71,7 +71,7 @@ namespace tglib.processing
             this.connection = connection;
             try
             {
-                dataBridge.notifyInfoMsg(1, 0, "Connection established (video)");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_SUCCESS, "Connection established (video)");
                 active = true;
                 oldWidth = -1;
                 oldHeight = -1;
@@ -82,12 +82,12 @@ namespace tglib.processing
                 compressWorker = new Thread(new ThreadStart(compressImage));
                 compressWorker.Priority = ThreadPriority.Highest;
                 compressWorker.Start();
-                dataBridge.notifyInfoMsg(1, 0, "Video processor ready");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_SUCCESS, "Video processor ready");
             }
             catch (Exception)
             {
                 active = false;
-                dataBridge.notifyInfoMsg(3, 0, "Connection failed (video)");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_SUCCESS, "Connection failed (video)");
                 return;
             }
         }
@@ -135,31 +135,31 @@ namespace tglib.processing
                             }
                             catch (ArgumentException ex)
                             {
-                                dataBridge.notifyInfoMsg(2, 2, "Could not save bitmap, skipping " + ex);
+                                dataBridge.notifyInfoMsg(DataBridge.LEVEL_ERROR, DataBridge.CODE_INVALID_ARGUMENT, "Could not save bitmap, skipping " + ex);
                                 streamPool.addEmptyStream(stream);
                             }
                         }
                         else
                         {
                             streamPool.addEmptyStream(stream);
-                            Thread.Sleep(4);
+                            Thread.Sleep(Consts.WAIT_DELAY);
                         }
                     }
                     else
                     {
-                        Thread.Sleep(4);
+                        Thread.Sleep(Consts.WAIT_DELAY);
                     }
                 } // !active
             }
             catch (ThreadAbortException)
             {
-                dataBridge.notifyInfoMsg(0, 0, "Aborted image compression");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Aborted image compression");
             }
             catch (Exception ex)
             {
                 if (active)
                 {
-                    dataBridge.notifyInfoMsg(3, 5, ex.ToString());
+                    dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_COMPRESSION_ERROR, ex.ToString());
                 }
             }
         }
@@ -170,15 +170,15 @@ namespace tglib.processing
 
             switch (settings.fake3dMode)
             {
-                case 0:
+                case SharedConsts.FAKE3D_AUTO:
                     needs3d = (((float)newWidth/(float)newHeight) < 1.6);
                     break;
 
-                case 1:
+                case SharedConsts.FAKE3D_ENABLED:
                     needs3d = true;
                     break;
 
-                case 2:
+                case SharedConsts.FAKE3D_DISABLED:
                     needs3d = false;
                     break;
             }
@@ -187,20 +187,20 @@ namespace tglib.processing
             {
                 // Resizes to half of the width, as it will masquerade as double width
                 targetWidthRuntime = settings.targetWidth / 2;
-                queueCmd(15 << 24);
+                queueCmd(SharedConsts.CMD_IMAGE_RESET_FAKE3D << 24);
                 if (((float)newWidth / (float)newHeight) > 1.6)
                 {
-                    dataBridge.notifyInfoMsg(1, 8, "Current aspect ratio will appear squeezed in fake3D mode");
+                    dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_BAD_RATIO, "Current aspect ratio will appear squeezed in fake3D mode");
                 }
             }
             else
             {
                 targetWidthRuntime = settings.targetWidth;
-                queueCmd(16 << 24);
+                queueCmd(SharedConsts.CMD_IMAGE_RESET_REAL3D << 24);
 
                 if (((float)newWidth / (float)newHeight) < 1.5)
                 {
-                    dataBridge.notifyInfoMsg(1, 8, "Current aspect ratio will appear widened in fake3D mode");
+                    dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_BAD_RATIO, "Current aspect ratio will appear widened in fake3D mode");
                 }
             }
 
@@ -219,7 +219,7 @@ namespace tglib.processing
                 scaled = new Bitmap(targetWidthRuntime, settings.targetHeight);
                 scaledGraphics = Graphics.FromImage(scaled);
                 scaledGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
-                dataBridge.notifyInfoMsg(1, 0, "Resampling source to match target");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_SUCCESS, "Resampling source to match target");
             }
             else
             {
@@ -265,7 +265,7 @@ namespace tglib.processing
 
                         while (active && !connection.available())
                         {
-                            Thread.Sleep(4);
+                            Thread.Sleep(Consts.WAIT_DELAY);
                         }
                         if (active)
                         {
@@ -278,9 +278,9 @@ namespace tglib.processing
                         if (sendStream != null)
                         {
                             long size = sendStream.Position;
-                            if (size > (600000-4))
+                            if (size > (Consts.BUFFER_LENGTH - 4))
                             {
-                                dataBridge.notifyInfoMsg(1, 1, "Frame too large, skipping (" + size / 1024 + ")");
+                                dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_GENERIC_ERROR, "Frame too large, skipping (" + size / 1024 + ")");
                                 streamPool.addEmptyStream(sendStream);
                             }
                             else
@@ -290,7 +290,7 @@ namespace tglib.processing
                                     streamPool.addEmptyStream(sendStream);
                                     if (watch.ElapsedMilliseconds > 4000)
                                     {
-                                        dataBridge.notifyInfoMsg(3, 6, "Client didn't take frame (Exceeded delivery time)");
+                                        dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_TIMEOUT, "Client didn't take frame (Exceeded delivery time)");
                                     }
                                     sendStream = null;
                                     continue;
@@ -312,20 +312,20 @@ namespace tglib.processing
                         }
                         else
                         {
-                            Thread.Sleep(4);
+                            Thread.Sleep(Consts.WAIT_DELAY);
                         }
                     }
                 }// !active
             }
             catch (ThreadAbortException)
             {
-                dataBridge.notifyInfoMsg(0, 0, "Aborted image delivery");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Aborted image delivery");
             }
             catch (Exception ex)
             {
                 if (active)
                 {
-                    dataBridge.notifyInfoMsg(3, 7, "Could not deliver frame to client, reason " + ex);
+                    dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_FRAME_DELIVERY_ERROR, "Could not deliver frame to client, reason " + ex);
                 }
             }
         }
@@ -372,11 +372,11 @@ namespace tglib.processing
         {
             bool status = true;
             int code = connection.read();
-            if (code == 42 || code == 0)
+            if (code == Consts.END_BYTE || code == 0)
             {
                 if (active)
                 {
-                    dataBridge.notifyInfoMsg(3, 0, "Client stopped requesting data");
+                    dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_SUCCESS, "Client stopped requesting data");
                 }
                 status = false;
             }
@@ -388,7 +388,7 @@ namespace tglib.processing
             if (active)
             {
                 active = false;
-                dataBridge.notifyInfoMsg(0, 0, "Stopping video");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Stopping video");
                 if (sendWorker != null && sendWorker.IsAlive)
                 {
                     Thread.Sleep(100);
@@ -405,7 +405,7 @@ namespace tglib.processing
                 {
                     connection.end();
                 }
-                dataBridge.notifyInfoMsg(0, 0, "Video stopped");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Video stopped");
             }
         }
 

@@ -39,7 +39,7 @@ namespace tglib.processing
 
         public void connected(ConnectionManager connection)
         {
-            dataBridge.notifyInfoMsg(1, 0, "Connection established (sensor)");
+            dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_SUCCESS, "Connection established (sensor)");
             this.connection = connection;
             active = true;
             worker = new Thread(new ThreadStart(listener));
@@ -55,7 +55,7 @@ namespace tglib.processing
             if (active)
             {
                 active = false;
-                dataBridge.notifyInfoMsg(0, 0, "Stopping headtracking");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Stopping headtracking");
                 if (connection != null)
                 {
                     connection.end();
@@ -66,7 +66,7 @@ namespace tglib.processing
                     worker.Abort();
                     worker = null;
                 }
-                dataBridge.notifyInfoMsg(0, 0, "Headtracking stopped");
+                dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Headtracking stopped");
             }
         }
 
@@ -95,14 +95,14 @@ namespace tglib.processing
 
                     int count = connection.read(sensorbuffer);
 
-                    if (sensorbuffer[0] == 42 || count < sensorbuffer.Length)
+                    if (sensorbuffer[0] == Consts.END_BYTE || count < sensorbuffer.Length)
                     {
-                        dataBridge.notifyInfoMsg(3, 0, "Client stopped requesting data");
+                        dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_SUCCESS, "Client stopped requesting data");
                         break;
                     }
                     if (sensorbuffer[0] != 33)
                     {
-                        dataBridge.notifyInfoMsg(3, 0, "Wrong sensor data");
+                        dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_SUCCESS, "Wrong sensor data");
                         break;
                     }
 
@@ -146,13 +146,13 @@ namespace tglib.processing
                 }
                 catch (ThreadAbortException)
                 {
-                    dataBridge.notifyInfoMsg(0, 0, "Aborting sensor processor");
+                    dataBridge.notifyInfoMsg(DataBridge.LEVEL_DEBUG, DataBridge.CODE_SUCCESS, "Aborting sensor processor");
                 }
                 catch (Exception ex)
                 {
                     if (active)
                     {
-                        dataBridge.notifyInfoMsg(3, 4, ex.ToString());
+                        dataBridge.notifyInfoMsg(DataBridge.LEVEL_CRITICAL, DataBridge.CODE_SENSOR_ERROR, ex.ToString());
                     }
                 }
             }
