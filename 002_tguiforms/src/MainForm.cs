@@ -172,9 +172,9 @@ namespace tgui.forms
             }
             else if (control == trackIRFixCheckBox)
             {
-                // Only sensor type index 3 allows the TrackIR fix box. For any other type it stays
+                // Only the TrackIR sensor type allows the TrackIR fix box. For any other type it stays
                 // disabled.
-                if (sensorTypeComboBox.SelectedIndex == 3) // value of trackIR sensor
+                if (sensorTypeComboBox.SelectedIndex == UIConsts.SENSOR_TRACKIR)
                 {
                     trackIRFixCheckBox.Enabled = enable;
                 }
@@ -222,14 +222,14 @@ namespace tgui.forms
             json.Add(lessActionButton.Name, "{\"actionName\":\"D7\",\"deviceId\":\"keyboard\"}");
             json.Add(lensResetActionButton.Name, "{\"actionName\":\"D8\",\"deviceId\":\"keyboard\"}");
 
-            this.deseraliseAction(UIManager.getActionProcessor(), json, leftActionButton, ActionProcessor.ACTION.LEFT);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, rightActionButton, ActionProcessor.ACTION.RIGHT);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, ignoreActionButton, ActionProcessor.ACTION.IGNORE);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, sensorResetActionButton, ActionProcessor.ACTION.SENSOR_RESET);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, calibrateActionButton, ActionProcessor.ACTION.CALIBRATE);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, moreActionButton, ActionProcessor.ACTION.MORE);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, lessActionButton, ActionProcessor.ACTION.LESS);
-            this.deseraliseAction(UIManager.getActionProcessor(), json, lensResetActionButton, ActionProcessor.ACTION.LENS_RESET);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, leftActionButton, ActionProcessor.ACTION.LEFT);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, rightActionButton, ActionProcessor.ACTION.RIGHT);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, ignoreActionButton, ActionProcessor.ACTION.IGNORE);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, sensorResetActionButton, ActionProcessor.ACTION.SENSOR_RESET);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, calibrateActionButton, ActionProcessor.ACTION.CALIBRATE);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, moreActionButton, ActionProcessor.ACTION.MORE);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, lessActionButton, ActionProcessor.ACTION.LESS);
+            this.deserialiseAction(UIManager.getActionProcessor(), json, lensResetActionButton, ActionProcessor.ACTION.LENS_RESET);
 
             // initialise the default setup
             if (configPath == null)
@@ -437,14 +437,14 @@ namespace tgui.forms
                 orderYawComboBox.SelectedIndex = int.Parse(json["orderYawComboBox"]);
                 orderPitchComboBox.SelectedIndex = int.Parse(json["orderPitchComboBox"]);
                 orderRollComboBox.SelectedIndex = int.Parse(json["orderRollComboBox"]);
-                this.deseraliseAction(processor, json, leftActionButton, ActionProcessor.ACTION.LEFT);
-                this.deseraliseAction(processor, json, ignoreActionButton, ActionProcessor.ACTION.IGNORE);
-                this.deseraliseAction(processor, json, rightActionButton, ActionProcessor.ACTION.RIGHT);
-                this.deseraliseAction(processor, json, sensorResetActionButton, ActionProcessor.ACTION.SENSOR_RESET);
-                this.deseraliseAction(processor, json, calibrateActionButton, ActionProcessor.ACTION.CALIBRATE);
-                this.deseraliseAction(processor, json, moreActionButton, ActionProcessor.ACTION.MORE);
-                this.deseraliseAction(processor, json, lessActionButton, ActionProcessor.ACTION.LESS);
-                this.deseraliseAction(processor, json, lensResetActionButton, ActionProcessor.ACTION.LENS_RESET);
+                this.deserialiseAction(processor, json, leftActionButton, ActionProcessor.ACTION.LEFT);
+                this.deserialiseAction(processor, json, ignoreActionButton, ActionProcessor.ACTION.IGNORE);
+                this.deserialiseAction(processor, json, rightActionButton, ActionProcessor.ACTION.RIGHT);
+                this.deserialiseAction(processor, json, sensorResetActionButton, ActionProcessor.ACTION.SENSOR_RESET);
+                this.deserialiseAction(processor, json, calibrateActionButton, ActionProcessor.ACTION.CALIBRATE);
+                this.deserialiseAction(processor, json, moreActionButton, ActionProcessor.ACTION.MORE);
+                this.deserialiseAction(processor, json, lessActionButton, ActionProcessor.ACTION.LESS);
+                this.deserialiseAction(processor, json, lensResetActionButton, ActionProcessor.ACTION.LENS_RESET);
                 // Scale changes also fire sensorValuesChanged, so a load schedules one debounced
                 // update once a params callback is set.
                 scaleYawTrackBar.Value = int.Parse(json["scaleYawTrackBar"]);
@@ -456,7 +456,7 @@ namespace tgui.forms
             });
         }
 
-        private void deseraliseAction(ActionProcessor inputClient, Dictionary<String, String> values, Button button, ActionProcessor.ACTION action)
+        private void deserialiseAction(ActionProcessor inputClient, Dictionary<String, String> values, Button button, ActionProcessor.ACTION action)
         {
             // A missing binding key leaves the current binding untouched. A present one must hold
             // nested JSON with both deviceId and actionName.
