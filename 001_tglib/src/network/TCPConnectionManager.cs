@@ -68,26 +68,12 @@ namespace tglib.network
 
         public override void write(byte[] bytes)
         {
-            try
-            {
-                socket.Send(bytes);
-            }
-            catch
-            {
-                throw;
-            }
+            socket.Send(bytes);
         }
 
         internal override void write(byte[] bytes, int length)
         {
-            try
-            {
-                socket.Send(bytes, 0, length, SocketFlags.None);
-            }
-            catch
-            {
-                throw;
-            }
+            socket.Send(bytes, 0, length, SocketFlags.None);
         }
 
         public override bool available()

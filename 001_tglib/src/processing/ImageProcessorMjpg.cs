@@ -46,11 +46,9 @@ namespace tglib.processing
 
             for (int i = 0; i < 4; i++)
             {
-                Encoder qualityEncoder = Encoder.Quality;
-                Encoder depthEncoder = Encoder.ColorDepth;
                 encodeParamsArray[i] = new EncoderParameters(2);
-                encodeParamsArray[i].Param[0] = new EncoderParameter(depthEncoder, (byte)18);
-                encodeParamsArray[i].Param[1] = new EncoderParameter(qualityEncoder, Math.Max(settings.quality / (i*i + 1), Math.Min(8, settings.quality)));
+                encodeParamsArray[i].Param[0] = new EncoderParameter(Encoder.ColorDepth, (byte)18);
+                encodeParamsArray[i].Param[1] = new EncoderParameter(Encoder.Quality, Math.Max(settings.quality / (i*i + 1), Math.Min(8, settings.quality)));
             }
             foreach (ImageCodecInfo img in ImageCodecInfo.GetImageDecoders())
             {
@@ -171,7 +169,7 @@ namespace tglib.processing
             switch (settings.fake3dMode)
             {
                 case SharedConsts.FAKE3D_AUTO:
-                    needs3d = (((float)newWidth/(float)newHeight) < 1.6);
+                    needs3d = (((float)newWidth / newHeight) < 1.6);
                     break;
 
                 case SharedConsts.FAKE3D_ENABLED:
@@ -188,7 +186,7 @@ namespace tglib.processing
                 // Resizes to half of the width, as it will masquerade as double width
                 targetWidthRuntime = settings.targetWidth / 2;
                 queueCmd(SharedConsts.CMD_IMAGE_RESET_FAKE3D << 24);
-                if (((float)newWidth / (float)newHeight) > 1.6)
+                if (((float)newWidth / newHeight) > 1.6)
                 {
                     dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_BAD_RATIO, "Current aspect ratio will appear squeezed in fake3D mode");
                 }
@@ -198,7 +196,7 @@ namespace tglib.processing
                 targetWidthRuntime = settings.targetWidth;
                 queueCmd(SharedConsts.CMD_IMAGE_RESET_REAL3D << 24);
 
-                if (((float)newWidth / (float)newHeight) < 1.5)
+                if (((float)newWidth / newHeight) < 1.5)
                 {
                     dataBridge.notifyInfoMsg(DataBridge.LEVEL_INFO, DataBridge.CODE_BAD_RATIO, "Current aspect ratio will appear widened in fake3D mode");
                 }
@@ -332,8 +330,7 @@ namespace tglib.processing
 
         protected void sendCmd(int cmd)
         {
-            bool status = validate();
-            if (status)
+            if (validate())
             {
                 byte[] icmd = BitConverter.GetBytes(cmd);
                 Array.Reverse(icmd);
@@ -352,8 +349,7 @@ namespace tglib.processing
 
         protected void send(MemoryStream stream)
         {
-            bool status = validate();
-            if (status)
+            if (validate())
             {
                 // Length of frame
                 byte[] sl = BitConverter.GetBytes(stream.Position);

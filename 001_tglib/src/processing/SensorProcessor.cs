@@ -33,7 +33,7 @@ namespace tglib.processing
         internal void setSensorParams(int[] sensorScale, int[] sensorOrder)
         {
             sensorIndexes = sensorOrder;
-            this.sensorScale = new float[] { ((float)sensorScale[0]/20) + Math.Sign(sensorScale[0]),
+            this.sensorScale = new float[] { sensorScale[0]/20f + Math.Sign(sensorScale[0]),
                 sensorScale[1]/20f + Math.Sign(sensorScale[1]), sensorScale[2]/20f + Math.Sign(sensorScale[2]) };
         }
 
